@@ -1,0 +1,138 @@
+using System;
+
+namespace WelbeBex.Xplat.Droid
+{
+	/// <summary>
+	/// Implements the settings interface with members that all throw PlatformNotSupportedException.
+	/// </summary>
+	public class AndroidSettingsStore : ISettingsStore
+	{
+
+		/// <summary>
+		/// Wraps a keystore failure and keeps the original as the inner exception, with its message
+		/// prefixed by "KeyStore error:".
+		/// </summary>
+		public class SecureStoreException : Exception
+		{
+			/// <summary>
+			/// The constructor is internal, so only this assembly can raise this exception.
+			/// </summary>
+			internal SecureStoreException (Exception innerException) : base ($"KeyStore error: {innerException.Message}", innerException)
+			{
+			}
+		}
+
+		/// <summary>
+		/// Every getter and setter below throws regardless of arguments, including null keys, so
+		/// callers must not rely on defaults being returned.
+		/// </summary>
+		public string GetString (string key, string defaultValue = null)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public void SetString (string key, string value, bool synchronously = false)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public string GetSecureString (string key, string defaultValue = null)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public void SetSecureString (string key, string value)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public bool? GetBool (string key, bool? defaultValue = null)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public void SetBool (string key, bool? value, bool synchronously = false)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public int? GetInt (string key, int? defaultValue = null)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public void SetInt (string key, int? value, bool synchronously = false)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public long? GetLong (string key, long? defaultValue = null)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public void SetLong (string key, long? value, bool synchronously = false)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public float? GetFloat (string key, float? defaultValue = null)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public void SetFloat (string key, float? value, bool synchronously = false)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public double? GetDouble (string key, double? defaultValue = null)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public void SetDouble (string key, double? value, bool synchronously = false)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public string[] GetStringArray (string key, string[] defaultValue = null)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public void SetStringArray (string key, string[] value, bool synchronously = false)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		/// <summary>
+		/// Contains, Remove and the clear methods throw as well, rather than reporting false or
+		/// doing nothing.
+		/// </summary>
+		public bool Contains (string key)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public void Remove (string key, bool synchronously = false)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public void RemoveSecureString (string key)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public void Clear (bool synchronously = false)
+		{
+			throw new PlatformNotSupportedException ();
+		}
+
+		public void ClearSecureStrings ()
+		{
+			throw new PlatformNotSupportedException ();
+		}
+	}
+}
