@@ -1,0 +1,9 @@
+namespace WelbeBex.Xplat
+{
+	public enum HostOS
+	{
+		Android,
+		iOS,
+		macOS
+	}
+}
