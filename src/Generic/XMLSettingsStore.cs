@@ -109,7 +109,7 @@ namespace WelbeBex.Xplat.Generic
 
 			string result = null;
 
-			var encodedString = nativeSettings.Root.Element (key)?.Value;
+			var encodedString = nativeSettings.Root.Element (securePrefix + key)?.Value;
 			if (encodedString != null && encodedString.Length > 0)
 			{
 				var contents = Convert.FromBase64String (encodedString);
@@ -172,7 +172,7 @@ namespace WelbeBex.Xplat.Generic
 					encodedData = iv.Concat (Transform (buffer, transform)).ToArray ();
 				}
 
-				nativeSettings.Root.Add (new XElement (key, Convert.ToBase64String (encodedData)));
+				nativeSettings.Root.Add (new XElement (securePrefix + key, Convert.ToBase64String (encodedData)));
 				WriteToStore (true);
 			}
 		}
@@ -333,7 +333,10 @@ namespace WelbeBex.Xplat.Generic
 			if (key == null)
 				throw new ArgumentNullException ("key");
 
-			throw new PlatformNotSupportedException ("TODO");
+			var value = GetString (key);
+			if (value == null)
+				return defaultValue;
+			return value.Length > 0 ? value.Split (arraySeparator) : new string[0];
 		}
 
 		public void SetStringArray (string key, string[] value, bool synchronously = false)
@@ -347,7 +350,8 @@ namespace WelbeBex.Xplat.Generic
 				return;
 			}
 
-			throw new PlatformNotSupportedException ("TODO");
+			WriteValue (key, string.Join (arraySeparator, value));
+			WriteToStore (synchronously);
 		}
 
 		/// <summary>
@@ -363,7 +367,8 @@ namespace WelbeBex.Xplat.Generic
 			if (key == null)
 				throw new ArgumentNullException ("key");
 
-			throw new PlatformNotSupportedException ("TODO");
+			nativeSettings.Root.Elements (key).Remove ();
+			WriteToStore (synchronously);
 		}
 
 		/// <summary>
@@ -374,7 +379,7 @@ namespace WelbeBex.Xplat.Generic
 			if (key == null)
 				throw new ArgumentNullException ("key");
 
-			foreach (var node in nativeSettings.Root.Elements (key))
+			foreach (var node in nativeSettings.Root.Elements (securePrefix + key).ToList ())
 			{
 				node.Remove ();
 			}
@@ -384,12 +389,14 @@ namespace WelbeBex.Xplat.Generic
 
 		public void Clear (bool synchronously = false)
 		{
-			throw new PlatformNotSupportedException ("TODO");
+			nativeSettings.Root.Elements ().Where (element => !element.Name.LocalName.StartsWith (securePrefix, StringComparison.Ordinal)).Remove ();
+			WriteToStore (synchronously);
 		}
 
 		public void ClearSecureStrings ()
 		{
-			throw new PlatformNotSupportedException ("TODO");
+			nativeSettings.Root.Elements ().Where (element => element.Name.LocalName.StartsWith (securePrefix, StringComparison.Ordinal)).Remove ();
+			WriteToStore (true);
 		}
 
 		/// <summary>
