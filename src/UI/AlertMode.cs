@@ -1,0 +1,10 @@
+namespace WelbeBex.Xplat.UI
+{
+	public enum AlertMode
+	{
+		Info,
+		Progress,
+		Success,
+		Failure
+	}
+}

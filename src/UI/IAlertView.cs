@@ -1,0 +1,7 @@
+namespace WelbeBex.Xplat.UI
+{
+	public interface IAlertView
+	{
+		bool IsOpen { get; }
+	}
+}

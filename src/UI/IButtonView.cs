@@ -1,0 +1,9 @@
+using System;
+
+namespace WelbeBex.Xplat.UI
+{
+	public interface IButtonView : IView
+	{
+		event EventHandler Actioned;
+	}
+}

@@ -1,0 +1,4 @@
+namespace WelbeBex.Xplat.UI
+{
+	public delegate void ViewConfigurationDelegate<TView>(TView view);
+}
