@@ -113,7 +113,7 @@ namespace WelbeBex.Xplat.UI.WPF
 				}
 			};
 			// Closed by anything else, such as its owner closing: report it like a cancel.
-			window.Closed += (sender, e) => Finish(window, -1);
+			window.Closed += (sender, e) => Finish(window, -1, true);
 
 			this.alert = alert;
 			this.window = window;
@@ -135,7 +135,7 @@ namespace WelbeBex.Xplat.UI.WPF
 		/// <summary>
 		/// Does nothing unless the window is the open alert's, so each alert is reported once.
 		/// </summary>
-		void Finish(Window window, int button)
+		void Finish(Window window, int button, bool windowClosed = false)
 		{
 			if (window == null || window != this.window)
 				return;
@@ -156,8 +156,11 @@ namespace WelbeBex.Xplat.UI.WPF
 			}
 			panels.Clear();
 
-			window.Hide();
-			window.Close();
+			if (!windowClosed)
+			{
+				window.Hide();
+				window.Close();
+			}
 
 			alert.Closed?.Invoke(button);
 			alert.ClosedAsync?.Invoke(button);
