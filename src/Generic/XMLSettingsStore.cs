@@ -25,10 +25,10 @@ namespace WelbeBex.Xplat.Generic
 		static readonly RijndaelManaged rijndael = new RijndaelManaged ();
 
 		/// <summary>
-		/// Built from the executing assembly's code base, so the file sits next to the program
+		/// Built from the executing assembly's location, so the file sits next to the program
 		/// rather than in a per-user folder.
 		/// </summary>
-		static readonly string nativeSettingsPath = Path.Combine (Path.GetDirectoryName (new Uri (Assembly.GetExecutingAssembly ().GetName ().CodeBase).AbsolutePath), "settings.xml");
+		static readonly string nativeSettingsPath = Path.Combine (Path.GetDirectoryName (Assembly.GetExecutingAssembly ().Location), "settings.xml");
 		static XDocument nativeSettingsBacking;
 
 		/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.Loader;
 using System.Xml.Linq;
 using WelbeBex.Xplat.Generic;
 using Xunit;
@@ -36,6 +37,27 @@ namespace WelbeBex.Xplat.Tests
 			Assert.Equal (0.25, store.GetDouble ("TypedDouble"));
 			Assert.Equal ("-42", Stored ("TypedInt").Value);
 			Assert.Equal ("hello", Stored ("TypedString").Value);
+		}
+
+		[Fact]
+		public void TheFileStaysBesideAProgramInAFolderWithASpace ()
+		{
+			var folder = Path.Combine (Path.GetTempPath (), Path.GetRandomFileName (), "my app #2");
+			Directory.CreateDirectory (folder);
+			var library = Path.Combine (folder, "WelbeBex.Xplat.dll");
+			File.Copy (typeof (XMLSettingsStore).Assembly.Location, library);
+
+			// Each load context has its own copy of the store, so the second one reads the file afresh.
+			foreach (var write in new[] { true, false })
+			{
+				var type = new AssemblyLoadContext (null, true).LoadFromAssemblyPath (library).GetType (typeof (XMLSettingsStore).FullName);
+				var other = Activator.CreateInstance (type);
+				if (write)
+					type.GetMethod ("SetString").Invoke (other, new object[] { "Moved", "here", false });
+				Assert.Equal ("here", type.GetMethod ("GetString").Invoke (other, new object[] { "Moved", null }));
+			}
+			Assert.Equal ("here", XDocument.Load (Path.Combine (folder, "settings.xml")).Root.Element ("Moved").Value);
+			Directory.Delete (Path.GetDirectoryName (folder), true);
 		}
 
 		[Fact]
