@@ -172,7 +172,8 @@ namespace WelbeBex.Xplat.Generic
 					encodedData = iv.Concat (Transform (buffer, transform)).ToArray ();
 				}
 
-				nativeSettings.Root.Add (new XElement (securePrefix + key, Convert.ToBase64String (encodedData)));
+				lock (nativeSettingsPath)
+					nativeSettings.Root.Add (new XElement (securePrefix + key, Convert.ToBase64String (encodedData)));
 				WriteToStore (true);
 			}
 		}
@@ -367,7 +368,8 @@ namespace WelbeBex.Xplat.Generic
 			if (key == null)
 				throw new ArgumentNullException ("key");
 
-			nativeSettings.Root.Elements (key).Remove ();
+			lock (nativeSettingsPath)
+				nativeSettings.Root.Elements (key).Remove ();
 			WriteToStore (synchronously);
 		}
 
@@ -379,23 +381,26 @@ namespace WelbeBex.Xplat.Generic
 			if (key == null)
 				throw new ArgumentNullException ("key");
 
-			foreach (var node in nativeSettings.Root.Elements (securePrefix + key).ToList ())
-			{
-				node.Remove ();
-			}
+			lock (nativeSettingsPath)
+				foreach (var node in nativeSettings.Root.Elements (securePrefix + key).ToList ())
+				{
+					node.Remove ();
+				}
 
 			WriteToStore (true);
 		}
 
 		public void Clear (bool synchronously = false)
 		{
-			nativeSettings.Root.Elements ().Where (element => !element.Name.LocalName.StartsWith (securePrefix, StringComparison.Ordinal)).Remove ();
+			lock (nativeSettingsPath)
+				nativeSettings.Root.Elements ().Where (element => !element.Name.LocalName.StartsWith (securePrefix, StringComparison.Ordinal)).Remove ();
 			WriteToStore (synchronously);
 		}
 
 		public void ClearSecureStrings ()
 		{
-			nativeSettings.Root.Elements ().Where (element => element.Name.LocalName.StartsWith (securePrefix, StringComparison.Ordinal)).Remove ();
+			lock (nativeSettingsPath)
+				nativeSettings.Root.Elements ().Where (element => element.Name.LocalName.StartsWith (securePrefix, StringComparison.Ordinal)).Remove ();
 			WriteToStore (true);
 		}
 
@@ -405,15 +410,18 @@ namespace WelbeBex.Xplat.Generic
 		/// </summary>
 		static void WriteValue (string key, object value)
 		{
-			var element = nativeSettings.Root.Element (key);
-			if (element == null)
+			lock (nativeSettingsPath)
 			{
-				element = new XElement (key, value != null ? value.ToString () : null);
-				nativeSettings.Root.Add (element);
-			}
-			else
-			{
-				element.Value = value != null ? value.ToString () : null;
+				var element = nativeSettings.Root.Element (key);
+				if (element == null)
+				{
+					element = new XElement (key, value != null ? value.ToString () : null);
+					nativeSettings.Root.Add (element);
+				}
+				else
+				{
+					element.Value = value != null ? value.ToString () : null;
+				}
 			}
 		}
 
@@ -422,7 +430,8 @@ namespace WelbeBex.Xplat.Generic
 		/// </summary>
 		static void WriteToStore (bool synchronously)
 		{
-			nativeSettingsBacking.Save (nativeSettingsPath);
+			lock (nativeSettingsPath)
+				nativeSettingsBacking.Save (nativeSettingsPath);
 		}
 	}
 }

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.Loader;
+using System.Threading;
 using System.Xml.Linq;
 using WelbeBex.Xplat.Generic;
 using Xunit;
@@ -58,6 +60,28 @@ namespace WelbeBex.Xplat.Tests
 			}
 			Assert.Equal ("here", XDocument.Load (Path.Combine (folder, "settings.xml")).Root.Element ("Moved").Value);
 			Directory.Delete (Path.GetDirectoryName (folder), true);
+		}
+
+		[Fact]
+		public void WritesFromSeveralThreadsAreAllKept ()
+		{
+			// Rounds on a small file keep each save short, so the threads' writes often meet. Plain
+			// threads, as the test runner may run a parallel loop's bodies one after another.
+			for (var round = 0; round < 40; round++)
+			{
+				store.Clear ();
+				var threads = Enumerable.Range (0, 8).Select (thread => new Thread (() => {
+					for (var i = 0; i < 50; i++)
+						store.SetInt ($"Thread{thread}_{i}", i);
+				})).ToList ();
+				threads.ForEach (thread => thread.Start ());
+				threads.ForEach (thread => thread.Join ());
+
+				for (var thread = 0; thread < 8; thread++)
+					for (var i = 0; i < 50; i++)
+						Assert.Equal (i, store.GetInt ($"Thread{thread}_{i}"));
+				Assert.Equal (400, Stored ("Thread0_0").Parent.Elements ().Count (element => element.Name.LocalName.StartsWith ("Thread")));
+			}
 		}
 
 		[Fact]
