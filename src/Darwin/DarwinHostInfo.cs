@@ -42,7 +42,10 @@ namespace WelbeBex.Xplat.Darwin
 
 			var pStr = Marshal.AllocHGlobal (length);
 			sysctlbyname (property, pStr, pLen, IntPtr.Zero, 0);
-			return Marshal.PtrToStringAnsi (pStr);
+			var result = Marshal.PtrToStringAnsi (pStr);
+			Marshal.FreeHGlobal (pStr);
+			Marshal.FreeHGlobal (pLen);
+			return result;
 		}
 	}
 }
