@@ -15,8 +15,7 @@ namespace WelbeBex.Xplat.Droid
 			{
 				// Strips every character outside 0–127, so a display name of "Café" becomes "Caf".
 				// An all non-ASCII name becomes empty.
-				var regStr = "[^\u0000-\u007F]+";
-				return Regex.Replace (DisplayName, regStr, string.Empty);
+				return Regex.Replace (DisplayName, "[^\u0000-\u007F]+", string.Empty);
 			}
 		}
 
