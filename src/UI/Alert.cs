@@ -67,7 +67,7 @@ namespace WelbeBex.Xplat.UI
 		/// <summary>
 		/// Checking IsValueCreated first means this query never creates the view itself.
 		/// </summary>
-		public static bool HasOpenAlert => lazy.IsValueCreated && Alert.Instance is IAlertView && ((IAlertView)Alert.Instance).IsOpen;
+		public static bool HasOpenAlert => lazy.IsValueCreated && Instance.IsOpen;
 
 		public enum ButtonType
 		{
