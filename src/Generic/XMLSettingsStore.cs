@@ -39,7 +39,7 @@ namespace WelbeBex.Xplat.Generic
 		{
 			get
 			{
-				// Lock native.settingsPath so we don't end up with multiple XDocuments loaded at first launch when
+				// Lock nativeSettingsPath so we don't end up with multiple XDocuments loaded at first launch when
 				// multiple settings are accessed at the same time
 				lock (nativeSettingsPath)
 				{
